@@ -1,0 +1,2 @@
+namespace Ixdalin.Csr.Cryptography;
+public enum CryptographerTypes { None, Aes }

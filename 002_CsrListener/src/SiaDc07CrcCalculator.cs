@@ -1,0 +1,75 @@
+using AutomationSim.Interfaces;
+using InvertedTomato.IO;
+
+namespace CsrListener;
+/// <summary>
+/// One CRC-16/ARC instance is shared by every method, so each call clears it first. Concurrent
+/// calls on the same instance would mix their data.
+/// </summary>
+public class SiaDc07CrcCalculator : ICrcCalculator
+{
+    private NLog.Logger Log = NLog.LogManager.GetCurrentClassLogger();
+    private readonly Crc _crc = CrcAlgorithm.CreateCrc16Arc();
+    public byte[] GetCrc16Bytes(byte[] data)
+    {
+        _crc.Clear();
+        _crc.Append(data);
+        var crcBytes = _crc.ToByteArray();
+
+        Log.Debug($"Data for crc calc: {data.ToFormattedString()}, crc: {crcBytes.ToFormattedString()}");
+        return crcBytes;
+    }
+
+    public byte[] GetCrc16Bytes(string asciiData)
+    {
+        var messageBytes = System.Text.Encoding.ASCII.GetBytes(asciiData);
+        var crcBytes = GetCrc16Bytes(messageBytes);
+
+        return crcBytes;
+    }
+
+    public string GetCrc16HexString(byte[] data)
+    {
+        _crc.Clear();
+        _crc.Append(data);
+        return _crc.ToHexString();
+    }
+
+    public string GetCrc16HexString(string asciiData)
+    {
+        var messageBytes = System.Text.Encoding.ASCII.GetBytes(asciiData);
+        var crcHexString = GetCrc16HexString(messageBytes);
+
+        return crcHexString;
+    }
+
+    public ushort GetCrc16Ushort(byte[] data)
+    {
+        _crc.Clear();
+        _crc.Append(data);
+        // The CRC-16 value fits in the low 16 bits, so this cast keeps all of it.
+        var crcUshort = (ushort)_crc.ToUInt64();
+
+        return crcUshort;
+    }
+
+    public ushort GetCrc16Ushort(string asciiData)
+    {
+        var messageBytes = System.Text.Encoding.ASCII.GetBytes(asciiData);
+        var crcUshort = GetCrc16Ushort(messageBytes);
+
+        return crcUshort;
+    }
+
+    /// <summary>
+    /// Compares the numeric CRC, so the hex case used in the message does not matter.
+    /// </summary>
+    public bool ValidateCrcBytes(byte[] data, ushort expectedCrc)
+    {
+        Log.Debug($"expectedCrc: {expectedCrc}");
+
+        var crcU = GetCrc16Ushort(data);
+
+        return (crcU == expectedCrc);
+    }
+}

@@ -1,0 +1,28 @@
+using System.Text;
+using GraphQL;
+
+namespace Trinity.TestingLogger;
+
+public static class GraphQlExtensions
+{
+    /// <summary>
+    /// Builds one multi-line text: the message, then each error's message followed by its extension
+    /// entries indented two spaces. If an error's Extensions is null, the inner loop throws.
+    /// </summary>
+    public static string FormatGqlErrors(this GraphQLError[] errors, string message)
+    {
+        var gqlErrors = new StringBuilder($"{message}\n");
+
+        foreach (var error in errors)
+        {
+            gqlErrors.AppendLine($"{error.Message}");
+            var extensions = error.Extensions;
+            foreach (var item in extensions)
+            {
+                gqlErrors.AppendLine($"  {item.Key}:{item.Value}");
+            }
+        }
+
+        return gqlErrors.ToString();
+    }
+}
