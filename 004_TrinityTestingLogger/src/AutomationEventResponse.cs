@@ -1,8 +1,9 @@
 namespace Trinity.TestingLogger;
 
 /// <summary>
-/// Empty type with no members; nothing in this file reads or fills it.
+/// The inserted row, holding the id that the mutation asks back.
 /// </summary>
 public class AutomationEventResponse
 {
+    public string Id { get; set; }
 }
