@@ -106,7 +106,9 @@ namespace B6800AutoSim
                       automationSimOptions = JsonConvert.DeserializeObject<AutomationSimOptions>(File.ReadAllText(filename));
                   });
 
+#if NETCOREAPP
             Application.SetHighDpiMode(HighDpiMode.SystemAware);
+#endif
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm(optionsLoadedFromDefaultFile, automationSimOptions, replaceSpaceWithS));

@@ -100,12 +100,12 @@ namespace B6800AutoSim
             _workingSimOptions.TransportProtocol = _udpRadioButton.Checked switch { true => "UDP", false => "TCP" };
             _workingSimOptions.D6500LeadingCharacter = (byte)_headerComboBox.SelectedIndex;
             _workingSimOptions.D6500TrailingCharacter = (byte)(_trailerComboBox.SelectedIndex + 1);
-            // Non-numeric text throws here, before the validator runs.
-            _workingSimOptions.AutomationPort = int.Parse(_listenerTextBox.Text);
+            // Empty or non-numeric port text becomes -1, which the validator reports as out of range.
+            _workingSimOptions.AutomationPort = int.TryParse(_listenerTextBox.Text, out var automationPort) ? automationPort : -1;
             _workingSimOptions.EnableEncryption = _enableEncryptionCheckBox.Checked;
             _workingSimOptions.EncryptionKey = _encryptionKeyTextBox.Text;
             _workingSimOptions.TcpServerIp = string.IsNullOrEmpty(_tcpServerIpTextBox.Text) ? "0.0.0.0" : _tcpServerIpTextBox.Text;
-            _workingSimOptions.TcpServerPort = string.IsNullOrWhiteSpace(_tcpServerPortTextBox.Text) ? 0 : int.Parse(_tcpServerPortTextBox.Text);
+            _workingSimOptions.TcpServerPort = string.IsNullOrWhiteSpace(_tcpServerPortTextBox.Text) ? 0 : int.TryParse(_tcpServerPortTextBox.Text, out var tcpServerPort) ? tcpServerPort : -1;
 
             AutomationSimOptionsValidator validator = new AutomationSimOptionsValidator();
             var validationResult = validator.Validate(_workingSimOptions);
