@@ -53,7 +53,7 @@ public class MessageProcessor : IMessageProcessor
 
         try
         {
-            _testEventLogger.Log(eventDto, eventReplyDto);
+            _testEventLogger.Log(eventDto, eventReplyDto).GetAwaiter().GetResult();
         }
         catch (Exception ex)
         {

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using NLog;
 using NLog.Config;
 using NLog.Targets;
+using Trinity.TestingLogger;
 
 namespace B6800AutoSim
 {
@@ -101,7 +102,9 @@ namespace B6800AutoSim
                     replyBuilder = new D6500ReplyBuilder();
                 }
 
-                ITestEventLogger testEventLogger = new Trinity.TestingLogger.NullLogger();
+                ITestEventLogger testEventLogger = options.RobotApiEnabled
+                    ? new GraphQlTestEventLogger(options.RobotApiUrl)
+                    : new Trinity.TestingLogger.NullLogger();
                 if (await testEventLogger.HealthCheck() != HealthCheckResult.Pass)
                 {
                     Log.Error("Not started: the test event logger's health check failed.");

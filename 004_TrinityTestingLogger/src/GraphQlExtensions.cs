@@ -7,7 +7,7 @@ public static class GraphQlExtensions
 {
     /// <summary>
     /// Builds one multi-line text: the message, then each error's message followed by its extension
-    /// entries indented two spaces. If an error's Extensions is null, the inner loop throws.
+    /// entries indented two spaces. An error without extensions lists just its message.
     /// </summary>
     public static string FormatGqlErrors(this GraphQLError[] errors, string message)
     {
@@ -17,6 +17,8 @@ public static class GraphQlExtensions
         {
             gqlErrors.AppendLine($"{error.Message}");
             var extensions = error.Extensions;
+            if (extensions == null)
+                continue;
             foreach (var item in extensions)
             {
                 gqlErrors.AppendLine($"  {item.Key}:{item.Value}");

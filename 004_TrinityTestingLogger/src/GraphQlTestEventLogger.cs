@@ -37,9 +37,8 @@ public class GraphQlTestEventLogger : ITestEventLogger
     {
         try
         {
-            // Relative path, resolved against HttpClient.BaseAddress; the GraphQL endpoint is set
-            // through the options, so this call never reads it from there.
-            var health = await _client.HttpClient.GetAsync("healthz");
+            // The client has no base address, so /healthz is asked of the GraphQL endpoint's host.
+            var health = await _client.HttpClient.GetAsync(new Uri(new Uri(_graphQlHost), "/healthz"));
             // Only exactly 200 counts as Pass; other success codes such as 204 give Fail.
             return health.StatusCode != HttpStatusCode.OK ? HealthCheckResult.Fail : HealthCheckResult.Pass;
         }

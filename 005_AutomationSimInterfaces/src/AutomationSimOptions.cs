@@ -25,5 +25,9 @@ public class AutomationSimOptions
     public string EncryptionKey { get; set; }
 
     public bool RobotApiEnabled { get; set; }
+
+    /// <summary>The Robot API's GraphQL endpoint, used when RobotApiEnabled.</summary>
+    public string RobotApiUrl { get; set; }
+
     public int FileFormatVersion { get; set; }
 }

@@ -38,6 +38,9 @@ public class EventDto
         ErrorCode = errorCode;
         ErrorMessage = errorMessage;
     }
+
+    /// <summary>The message as the log lines show it.</summary>
+    public override string ToString() => HumanReadableMessage;
 }
 
 public enum ReplyTypes { Ack, Nak }
