@@ -33,9 +33,10 @@ namespace B6800AutoSim
         public MainForm(bool optionsLoadedFromDefaultFile, AutomationSimOptions automationSimOptions, bool replaceSpaceWithS)
         {
             InitializeComponent();
+            // Set before _optionsLoadedFromDefaultFile, so the stored choice is not written back at start.
+            _replaceSpaceWithSCheckBox.Checked = replaceSpaceWithS;
             _optionsLoadedFromDefaultFile = optionsLoadedFromDefaultFile;
             _automationSimOptions = automationSimOptions;
-            _replaceSpaceWithSCheckBox.Checked = replaceSpaceWithS;
 
             // The same lines go to this window and to the console.
             const string layout = "${time} ${message}${onexception: ${exception:format=message}}";

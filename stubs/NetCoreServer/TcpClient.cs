@@ -25,12 +25,12 @@ public class TcpClient
     /// </summary>
     public virtual bool ConnectAsync()
     {
-        var socket = new Socket(Endpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+        Socket socket;
         lock (_lock)
         {
             if (_socket != null)
                 return false;
-            _socket = socket;
+            socket = _socket = new Socket(Endpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
         }
 
         Task.Run(async () =>
