@@ -35,14 +35,16 @@ public class SiaMessageParserTests
         Assert.Equal("[0A]EB071Ba00010102#1234|1131 01 015][0D]", eventDto.HumanReadableMessage);
     }
 
-    [Fact]
-    public void NakToWrongCrcZeroesSequenceReceiverAndLineAndHasMatchingCrc()
+    [Theory]
+    [InlineData("\n00001Ba00010102#1234|1131 01 015]\r", "\n260F0Ba00000000#]\r")]
+    [InlineData("\nE8C101a\r", "\n16020Ba000000000]\r")]
+    public void NakZeroesSequenceReceiverAndLineAndHasMatchingCrc(string frame, string expectedReply)
     {
-        var eventDto = new SiaMessageParser(Crc, ListenerJobTests.Options()).Parse(Encoding.ASCII.GetBytes("\n00001Ba00010102#1234|1131 01 015]\r"));
+        var eventDto = new SiaMessageParser(Crc, ListenerJobTests.Options()).Parse(Encoding.ASCII.GetBytes(frame));
 
         var reply = new SiaReplyBuilder(Crc).Build(eventDto);
 
         Assert.Equal(ReplyTypes.Nak, reply.ReplyType);
-        Assert.Equal("\n260F0Ba00000000#]\r", Encoding.ASCII.GetString(reply.ReplyBytes));
+        Assert.Equal(expectedReply, Encoding.ASCII.GetString(reply.ReplyBytes));
     }
 }

@@ -88,10 +88,11 @@ public class AesCrypto : ICryptographer
         byte[] initializationVector = new byte[16];
         BlockCopy(encryptedBytes, 0, initializationVector, 0, 16);
 
-        // Next two bytes are the length of the unencrypted bytes
+        // Next two bytes are the length of the unencrypted bytes (copied, so the caller's array stays as it was)
+        byte[] lengthBytes = { encryptedBytes[16], encryptedBytes[17] };
         if (IsLittleEndian)
-            Reverse(encryptedBytes, 16, 2);
-        UInt16 unencryptedLength = ToUInt16(encryptedBytes, 16);
+            Reverse(lengthBytes);
+        UInt16 unencryptedLength = ToUInt16(lengthBytes, 0);
 
         // Remaining bytes are the encrypted bytes (slice them out)
         byte[] encryptedBytesOnly = new byte[encryptedBytes.Length - 18];
@@ -104,7 +105,10 @@ public class AesCrypto : ICryptographer
         ICryptoTransform decryptor = _cryptographer.CreateDecryptor();
         using var memoryStream = new MemoryStream(encryptedBytesOnly);
         using var decryptionStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
-        decryptionStream.Read(decryptedBytes, 0, decryptedBytes.Length);
+        // Read may return fewer bytes than asked for, so read until the target is full or the stream ends
+        int totalRead = 0, read;
+        while (totalRead < decryptedBytes.Length && (read = decryptionStream.Read(decryptedBytes, totalRead, decryptedBytes.Length - totalRead)) > 0)
+            totalRead += read;
 
         var decryptedBytesSized = new byte[unencryptedLength];
         BlockCopy(decryptedBytes, 0, decryptedBytesSized, 0, unencryptedLength);

@@ -25,7 +25,8 @@ public class SiaReplyBuilder : IReplyBuilder
         * ']'  Terminator character for event reply message
         */
 
-        var replyBytes = eventDto.FullMessage.Take(17).ToArray().Concat(new byte[] { 0x5D, 0x0D }).ToArray();
+        // A message shorter than 17 bytes is padded with '0' so that the reply always has its full 19 bytes
+        var replyBytes = eventDto.FullMessage.Concat(Enumerable.Repeat((byte)0x30, 17)).Take(17).ToArray().Concat(new byte[] { 0x5D, 0x0D }).ToArray();
 
         Log.Debug("ReplyBytes Step 1: {ReplyBytesStep1}", replyBytes.ToFormattedString());
 
