@@ -22,24 +22,24 @@ namespace B6800AutoSim
         private RadioButton _d6500RadioButton;
         private GroupBox _d6500GroupBox;
         private ComboBox _headerComboBox;
-        private Label label1;
+        private Label _headerLabel;
         private ComboBox _trailerComboBox;
         private TextBox _listenerTextBox;
-        private Label label2;
+        private Label _trailerLabel;
         private Button _saveButton;
         private Button _cancelButton;
         private ToolTip _connectionSettingsToolTip;
-        private ErrorProvider errorProvider1;
+        private ErrorProvider _errorProvider;
         private TextBox _encryptionKeyTextBox;
         private CheckBox _enableEncryptionCheckBox;
         private Label _keyBitCountLabel;
-        private Button button1;
+        private Button _resetToDefaultsButton;
         private TextBox _tcpServerPortTextBox;
         private TextBox _tcpServerIpTextBox;
         private Label _listenerPortLabel;
         private Label _tcpServerPortLabel;
         private Label _tcpServerAddressLabel;
-        private Label udpInstructionsLabel;
+        private Label _udpInstructionsLabel;
         private Label _tcpInstructionsLabel;
 
         public SettingsForm(AutomationSimOptions automationSimOptions)
@@ -96,8 +96,8 @@ namespace B6800AutoSim
         private void _saveButton_Click(object sender, EventArgs e)
         {
             // Fill in the _workingSimOptions values
-            _workingSimOptions.AutomationProtocol = _d6500RadioButton.Checked switch { true => "6500", false => "SIA" };
-            _workingSimOptions.TransportProtocol = _udpRadioButton.Checked switch { true => "UDP", false => "TCP" };
+            _workingSimOptions.AutomationProtocol = _d6500RadioButton.Checked ? "6500" : "SIA";
+            _workingSimOptions.TransportProtocol = _udpRadioButton.Checked ? "UDP" : "TCP";
             _workingSimOptions.D6500LeadingCharacter = (byte)_headerComboBox.SelectedIndex;
             _workingSimOptions.D6500TrailingCharacter = (byte)(_trailerComboBox.SelectedIndex + 1);
             // Empty or non-numeric port text becomes -1, which the validator reports as out of range.
@@ -156,7 +156,7 @@ namespace B6800AutoSim
             }
         }
 
-        private void groupBox4_Enter(object sender, EventArgs e)
+        private void _d6500GroupBox_Enter(object sender, EventArgs e)
         {
 
         }
@@ -173,7 +173,7 @@ namespace B6800AutoSim
             SetTransportOptionsEnabledStates();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void _resetToDefaultsButton_Click(object sender, EventArgs e)
         {
             _headerComboBox.SelectedIndex = 0;
             // Index 0 is header value 0. Trailer index 19 is value 20 (0x14).
@@ -188,13 +188,13 @@ namespace B6800AutoSim
             // Set colors and enabled states for UDP options
             _listenerPortLabel.Enabled = udpMode;
             _listenerTextBox.Enabled = udpMode;
-            udpInstructionsLabel.Enabled = udpMode;
+            _udpInstructionsLabel.Enabled = udpMode;
 
             // Set colors and enabled states for TCP options
             _tcpServerPortLabel.Enabled = !udpMode;
             _tcpServerPortTextBox.Enabled = !udpMode;
             _tcpServerAddressLabel.Enabled = !udpMode;
-            _tcpServerIpTextBox.Enabled = !udpMode; ;
+            _tcpServerIpTextBox.Enabled = !udpMode;
             _tcpInstructionsLabel.Enabled = !udpMode;
         }
 
@@ -211,7 +211,7 @@ namespace B6800AutoSim
         {
             this.components = new System.ComponentModel.Container();
             this._transportGroupBox = new GroupBox();
-            this.udpInstructionsLabel = new Label();
+            this._udpInstructionsLabel = new Label();
             this._tcpInstructionsLabel = new Label();
             this._listenerPortLabel = new Label();
             this._tcpServerPortLabel = new Label();
@@ -225,27 +225,27 @@ namespace B6800AutoSim
             this._siaRadioButton = new RadioButton();
             this._d6500RadioButton = new RadioButton();
             this._d6500GroupBox = new GroupBox();
-            this.button1 = new Button();
-            this.label2 = new Label();
+            this._resetToDefaultsButton = new Button();
+            this._trailerLabel = new Label();
             this._trailerComboBox = new ComboBox();
             this._headerComboBox = new ComboBox();
-            this.label1 = new Label();
+            this._headerLabel = new Label();
             this._saveButton = new Button();
             this._cancelButton = new Button();
             this._connectionSettingsToolTip = new ToolTip(this.components);
-            this.errorProvider1 = new ErrorProvider(this.components);
+            this._errorProvider = new ErrorProvider(this.components);
             this._encryptionKeyTextBox = new TextBox();
             this._enableEncryptionCheckBox = new CheckBox();
             this._keyBitCountLabel = new Label();
             this._transportGroupBox.SuspendLayout();
             this._automationProtocolGroupBox.SuspendLayout();
             this._d6500GroupBox.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this._errorProvider)).BeginInit();
             this.SuspendLayout();
             // 
             // _transportGroupBox
             // 
-            this._transportGroupBox.Controls.Add(this.udpInstructionsLabel);
+            this._transportGroupBox.Controls.Add(this._udpInstructionsLabel);
             this._transportGroupBox.Controls.Add(this._tcpInstructionsLabel);
             this._transportGroupBox.Controls.Add(this._listenerPortLabel);
             this._transportGroupBox.Controls.Add(this._tcpServerPortLabel);
@@ -262,17 +262,17 @@ namespace B6800AutoSim
             this._transportGroupBox.TabStop = false;
             this._transportGroupBox.Text = "Transport Protocol";
             // 
-            // udpInstructionsLabel
+            // _udpInstructionsLabel
             // 
-            this.udpInstructionsLabel.CausesValidation = false;
-            this.udpInstructionsLabel.Font = new Font("Segoe UI", 9F, FontStyle.Italic, GraphicsUnit.Point);
-            this.udpInstructionsLabel.ForeColor = SystemColors.Highlight;
-            this.udpInstructionsLabel.Location = new Point(63, 27);
-            this.udpInstructionsLabel.Name = "udpInstructionsLabel";
-            this.udpInstructionsLabel.Size = new Size(163, 19);
-            this.udpInstructionsLabel.TabIndex = 8;
-            this.udpInstructionsLabel.Text = "( provide listener information )";
-            this.udpInstructionsLabel.TextAlign = ContentAlignment.MiddleRight;
+            this._udpInstructionsLabel.CausesValidation = false;
+            this._udpInstructionsLabel.Font = new Font("Segoe UI", 9F, FontStyle.Italic, GraphicsUnit.Point);
+            this._udpInstructionsLabel.ForeColor = SystemColors.Highlight;
+            this._udpInstructionsLabel.Location = new Point(63, 27);
+            this._udpInstructionsLabel.Name = "_udpInstructionsLabel";
+            this._udpInstructionsLabel.Size = new Size(163, 19);
+            this._udpInstructionsLabel.TabIndex = 8;
+            this._udpInstructionsLabel.Text = "( provide listener information )";
+            this._udpInstructionsLabel.TextAlign = ContentAlignment.MiddleRight;
             // 
             // _tcpInstructionsLabel
             // 
@@ -394,37 +394,37 @@ namespace B6800AutoSim
             // 
             // _d6500GroupBox
             // 
-            this._d6500GroupBox.Controls.Add(this.button1);
-            this._d6500GroupBox.Controls.Add(this.label2);
+            this._d6500GroupBox.Controls.Add(this._resetToDefaultsButton);
+            this._d6500GroupBox.Controls.Add(this._trailerLabel);
             this._d6500GroupBox.Controls.Add(this._trailerComboBox);
             this._d6500GroupBox.Controls.Add(this._headerComboBox);
-            this._d6500GroupBox.Controls.Add(this.label1);
+            this._d6500GroupBox.Controls.Add(this._headerLabel);
             this._d6500GroupBox.Location = new Point(433, 17);
             this._d6500GroupBox.Name = "_d6500GroupBox";
             this._d6500GroupBox.Size = new Size(153, 178);
             this._d6500GroupBox.TabIndex = 3;
             this._d6500GroupBox.TabStop = false;
             this._d6500GroupBox.Text = "D6500 Options";
-            this._d6500GroupBox.Enter += new EventHandler(this.groupBox4_Enter);
+            this._d6500GroupBox.Enter += new EventHandler(this._d6500GroupBox_Enter);
             // 
-            // button1
+            // _resetToDefaultsButton
             // 
-            this.button1.Location = new Point(5, 135);
-            this.button1.Name = "button1";
-            this.button1.Size = new Size(143, 28);
-            this.button1.TabIndex = 5;
-            this.button1.Text = "Reset to defaults";
-            this.button1.UseVisualStyleBackColor = true;
-            this.button1.Click += new EventHandler(this.button1_Click);
+            this._resetToDefaultsButton.Location = new Point(5, 135);
+            this._resetToDefaultsButton.Name = "_resetToDefaultsButton";
+            this._resetToDefaultsButton.Size = new Size(143, 28);
+            this._resetToDefaultsButton.TabIndex = 5;
+            this._resetToDefaultsButton.Text = "Reset to defaults";
+            this._resetToDefaultsButton.UseVisualStyleBackColor = true;
+            this._resetToDefaultsButton.Click += new EventHandler(this._resetToDefaultsButton_Click);
             // 
-            // label2
+            // _trailerLabel
             // 
-            this.label2.AutoSize = true;
-            this.label2.Location = new Point(17, 62);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(38, 15);
-            this.label2.TabIndex = 4;
-            this.label2.Text = "Trailer";
+            this._trailerLabel.AutoSize = true;
+            this._trailerLabel.Location = new Point(17, 62);
+            this._trailerLabel.Name = "_trailerLabel";
+            this._trailerLabel.Size = new Size(38, 15);
+            this._trailerLabel.TabIndex = 4;
+            this._trailerLabel.Text = "Trailer";
             // 
             // _trailerComboBox
             // 
@@ -442,14 +442,14 @@ namespace B6800AutoSim
             this._headerComboBox.Size = new Size(81, 23);
             this._headerComboBox.TabIndex = 2;
             // 
-            // label1
+            // _headerLabel
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new Point(17, 30);
-            this.label1.Name = "label1";
-            this.label1.Size = new Size(45, 15);
-            this.label1.TabIndex = 1;
-            this.label1.Text = "Header";
+            this._headerLabel.AutoSize = true;
+            this._headerLabel.Location = new Point(17, 30);
+            this._headerLabel.Name = "_headerLabel";
+            this._headerLabel.Size = new Size(45, 15);
+            this._headerLabel.TabIndex = 1;
+            this._headerLabel.Text = "Header";
             // 
             // _saveButton
             // 
@@ -472,9 +472,9 @@ namespace B6800AutoSim
             this._cancelButton.Text = "Cancel";
             this._cancelButton.UseVisualStyleBackColor = true;
             // 
-            // errorProvider1
+            // _errorProvider
             // 
-            this.errorProvider1.ContainerControl = this;
+            this._errorProvider.ContainerControl = this;
             // 
             // _encryptionKeyTextBox
             // 
@@ -533,7 +533,7 @@ namespace B6800AutoSim
             this._automationProtocolGroupBox.PerformLayout();
             this._d6500GroupBox.ResumeLayout(false);
             this._d6500GroupBox.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.errorProvider1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this._errorProvider)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
         }
