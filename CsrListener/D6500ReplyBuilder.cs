@@ -10,12 +10,11 @@ public class D6500ReplyBuilder : IReplyBuilder
 {
     public EventReplyDto Build(EventDto eventDto)
     {
-        var eventReply = new EventReplyDto()
+        return new EventReplyDto()
         {
             ReplyBytes = eventDto.IsValid ? new byte[] { 0x06 } : new byte[] { 0x15 },
             HumanReadableReply = eventDto.IsValid? "[06]" : "[15]",
             ReplyType = eventDto.IsValid ? ReplyTypes.Ack : ReplyTypes.Nak,
         };
-        return eventReply;
     }
 }

@@ -45,11 +45,11 @@ public class MessageProcessor : IMessageProcessor
 
         // Swapping spaces for 's' makes spaces visible in the log line. It changes only the logged
         // text, never the reply.
-        var hri = DisplaySpacesAsS ? eventDto.HumanReadableMessage.Replace(' ', 's') : eventDto.HumanReadableMessage;
+        var humanReadableMessage = DisplaySpacesAsS ? eventDto.HumanReadableMessage.Replace(' ', 's') : eventDto.HumanReadableMessage;
 
         // Logged at Fatal so the one-line event summary appears whatever the configured level. The
         // counter grows by one per message until ResetRecordCounter sets it back to zero.
-        Log.Fatal($"<{++_recordNumber}> {hri} => {eventReplyDto.ReplyType} {eventReplyDto.ReplyBytes.ToHumanReadableMessage()} ");
+        Log.Fatal($"<{++_recordNumber}> {humanReadableMessage} => {eventReplyDto.ReplyType} {eventReplyDto.ReplyBytes.ToHumanReadableMessage()} ");
 
         try
         {

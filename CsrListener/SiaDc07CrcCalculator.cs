@@ -23,9 +23,7 @@ public class SiaDc07CrcCalculator : ICrcCalculator
     public byte[] GetCrc16Bytes(string asciiData)
     {
         var messageBytes = System.Text.Encoding.ASCII.GetBytes(asciiData);
-        var crcBytes = GetCrc16Bytes(messageBytes);
-
-        return crcBytes;
+        return GetCrc16Bytes(messageBytes);
     }
 
     public string GetCrc16HexString(byte[] data)
@@ -38,9 +36,7 @@ public class SiaDc07CrcCalculator : ICrcCalculator
     public string GetCrc16HexString(string asciiData)
     {
         var messageBytes = System.Text.Encoding.ASCII.GetBytes(asciiData);
-        var crcHexString = GetCrc16HexString(messageBytes);
-
-        return crcHexString;
+        return GetCrc16HexString(messageBytes);
     }
 
     public ushort GetCrc16Ushort(byte[] data)
@@ -48,17 +44,13 @@ public class SiaDc07CrcCalculator : ICrcCalculator
         _crc.Clear();
         _crc.Append(data);
         // The CRC-16 value fits in the low 16 bits, so this cast keeps all of it.
-        var crcUshort = (ushort)_crc.ToUInt64();
-
-        return crcUshort;
+        return (ushort)_crc.ToUInt64();
     }
 
     public ushort GetCrc16Ushort(string asciiData)
     {
         var messageBytes = System.Text.Encoding.ASCII.GetBytes(asciiData);
-        var crcUshort = GetCrc16Ushort(messageBytes);
-
-        return crcUshort;
+        return GetCrc16Ushort(messageBytes);
     }
 
     /// <summary>
@@ -68,8 +60,6 @@ public class SiaDc07CrcCalculator : ICrcCalculator
     {
         Log.Debug($"expectedCrc: {expectedCrc}");
 
-        var crcU = GetCrc16Ushort(data);
-
-        return (crcU == expectedCrc);
+        return GetCrc16Ushort(data) == expectedCrc;
     }
 }

@@ -42,22 +42,22 @@ public class SiaMessageParser : IMessageParser
              * \x0D   Always the last character
             */
 
-            const byte CL = 0x0a; // const ensures compile-time constants
-            const byte CR = 0x0d; // const ensures compile-time constants
+            const byte LF = 0x0a;
+            const byte CR = 0x0d;
 
             // Validate the leading byte \x0a
-            if (automationEventBytes.First() != CL)
+            if (automationEventBytes.First() != LF)
             {
-                retVal.SetError(ErrorCodes.LeadingBytesError, $"Incorrect leading character. Should be {CL:X2}.");
+                retVal.SetError(ErrorCodes.LeadingBytesError, $"Incorrect leading character. Should be {LF:X2}.");
                 return retVal;
             }
 
             // The type byte is checked before the trailer and the length. A message shorter than 8
             // bytes throws here and is reported as ParseException.
-            var mt = automationEventBytes[7];
-            switch (mt)
+            var messageType = automationEventBytes[7];
+            switch (messageType)
             {
-                case (byte)'\u0009':   // tab
+                case (byte)'\t':
                     retVal.PanelEventType = "COMMON_FORMAT";
                     break;
                 case (byte)'A':
@@ -80,7 +80,7 @@ public class SiaMessageParser : IMessageParser
                     break;
                 default:
                     retVal.PanelEventType = "UNKNOWN";
-                    retVal.SetError(ErrorCodes.UnsupportedMessageType, $"Unsupported Message Type 0x{mt:X2}. Should be 0x41 (A), 0x61 (a), 0x63 (c), 0x70 (p), 0x73 (s) or 0x09 (tab)");
+                    retVal.SetError(ErrorCodes.UnsupportedMessageType, $"Unsupported Message Type 0x{messageType:X2}. Should be 0x41 (A), 0x61 (a), 0x63 (c), 0x70 (p), 0x73 (s) or 0x09 (tab)");
                     return retVal;
             }
 
@@ -106,12 +106,12 @@ public class SiaMessageParser : IMessageParser
             }
 
             // Validate the CRC
-            var firstCrc = ushort.Parse(System.Text.Encoding.ASCII.GetString(automationEventBytes, 1, 4), System.Globalization.NumberStyles.HexNumber);
+            var expectedCrc = ushort.Parse(System.Text.Encoding.ASCII.GetString(automationEventBytes, 1, 4), System.Globalization.NumberStyles.HexNumber);
 
             // the crc covers everything after the header up to the trailing \x0D
             var innerBytesToCalculateCrc = automationEventBytes.Skip(headerByteCount).Take(byteCountMessageData).ToArray();
 
-            if (!_crcCalculator.ValidateCrcBytes(innerBytesToCalculateCrc, firstCrc))
+            if (!_crcCalculator.ValidateCrcBytes(innerBytesToCalculateCrc, expectedCrc))
             {
                 retVal.SetError(ErrorCodes.CrcError, "CRC is not correct.");
                 return retVal;

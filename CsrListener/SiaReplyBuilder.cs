@@ -55,12 +55,11 @@ public class SiaReplyBuilder : IReplyBuilder
 
         Log.Debug("ReplyBytes Step 3: {ReplyBytesStep3}", replyBytes.ToFormattedString());
 
-        var eventReply = new EventReplyDto()
+        return new EventReplyDto()
         {
             ReplyBytes = replyBytes,
             HumanReadableReply = replyBytes.ToHumanReadableMessage(),
             ReplyType = eventDto.IsValid ? ReplyTypes.Ack : ReplyTypes.Nak,
         };
-        return eventReply;
     }
 }
