@@ -13,23 +13,23 @@ namespace Trinity.TestingLogger;
 public class GraphQlTestEventLogger : ITestEventLogger
 {
     private GraphQLHttpClient _client;
-    private readonly string _graphQlHost;
+    private readonly string _graphQlEndpoint;
 
     private readonly NLog.Logger Logger = LogManager.GetCurrentClassLogger();
 
-    public GraphQlTestEventLogger(string graphQlHost)
+    public GraphQlTestEventLogger(string graphQlEndpoint)
     {
-        _graphQlHost = graphQlHost;
-        _client = CreateGraphQlClient(graphQlHost);
+        _graphQlEndpoint = graphQlEndpoint;
+        _client = CreateGraphQlClient(graphQlEndpoint);
     }
 
-    private GraphQLHttpClient CreateGraphQlClient(string graphQlHost)
+    private GraphQLHttpClient CreateGraphQlClient(string graphQlEndpoint)
     {
         var options = new GraphQLHttpClientOptions
         {
-            EndPoint = new Uri(_graphQlHost),
+            EndPoint = new Uri(graphQlEndpoint),
         };
-        Logger.Info($"Starting GQLCLient. Endpoint = " + _graphQlHost);
+        Logger.Info("Starting GQLCLient. Endpoint = " + graphQlEndpoint);
         return new GraphQLHttpClient(options, new NewtonsoftJsonSerializer());
     }
 
@@ -38,7 +38,7 @@ public class GraphQlTestEventLogger : ITestEventLogger
         try
         {
             // The client has no base address, so /healthz is asked of the GraphQL endpoint's host.
-            var health = await _client.HttpClient.GetAsync(new Uri(new Uri(_graphQlHost), "/healthz"));
+            var health = await _client.HttpClient.GetAsync(new Uri(new Uri(_graphQlEndpoint), "/healthz"));
             // Only exactly 200 counts as Pass; other success codes such as 204 give Fail.
             return health.StatusCode != HttpStatusCode.OK ? HealthCheckResult.Fail : HealthCheckResult.Pass;
         }

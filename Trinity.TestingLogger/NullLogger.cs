@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using AutomationSim.Interfaces;
-using Trinity.TestingLogger;
 
 namespace Trinity.TestingLogger;
 
